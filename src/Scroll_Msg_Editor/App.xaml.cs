@@ -11,8 +11,11 @@ namespace Scroll_Msg_Editor
     {
         public App()
         {
+            // Main calls InitializeComponent only after this constructor, and the window below
+            // needs App.xaml's converters; a second call does nothing.
+            InitializeComponent();
 
-            MainWindow MainView = new MainWindow();
+            MainWindowSettings MainView = new MainWindowSettings();
 
             MainViewModel MainViewModel = new MainViewModel();
             // The context is set before Show so that bindings resolve on first display.

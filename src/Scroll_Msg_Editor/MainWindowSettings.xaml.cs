@@ -32,6 +32,11 @@ namespace Scroll_Msg_Editor
              {
                  e.Cancel = !(((Main_View.MainViewModel)DataContext).OnClosingHandler());
              };
+            // AboutCMD opens Explorer at the exe instead of the About box when Ctrl is held.
+            PreviewMouseDown += (object sender, System.Windows.Input.MouseButtonEventArgs e) =>
+             {
+                 ((Main_View.MainViewModel)DataContext).isCtrl = System.Windows.Input.Keyboard.Modifiers.HasFlag(System.Windows.Input.ModifierKeys.Control);
+             };
 
         }
     }

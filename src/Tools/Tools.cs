@@ -53,4 +53,36 @@ namespace Tools
             throw new NotSupportedException();
         }
     }
+
+    /// <summary>
+    /// ICommand that runs execute when canExecute allows it. CanExecuteChanged follows WPF's
+    /// CommandManager, so bound buttons re-query it as input happens.
+    /// </summary>
+    class ExecuteCommand : System.Windows.Input.ICommand
+    {
+        private readonly Action<object> execute;
+        private readonly Predicate<object> canExecute;
+
+        public ExecuteCommand(Action<object> execute, Predicate<object> canExecute)
+        {
+            this.execute = execute;
+            this.canExecute = canExecute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { System.Windows.Input.CommandManager.RequerySuggested += value; }
+            remove { System.Windows.Input.CommandManager.RequerySuggested -= value; }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return canExecute == null || canExecute(parameter);
+        }
+
+        public void Execute(object parameter)
+        {
+            execute(parameter);
+        }
+    }
 }

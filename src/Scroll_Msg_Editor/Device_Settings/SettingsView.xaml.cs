@@ -72,7 +72,7 @@ namespace Scroll_Msg_Editor.Device_Settings
                             bool AcceptableMessage = true;
                             if(SI.Type==StateInfo.StateTypeEnum.Comms)
                             {
-                                if (Preferences.GlobalPreferences.Verbose == false)
+                                if (PreferencesNamespace.Preferences.GlobalPreferences.Verbose == false)
                                     AcceptableMessage = false;
                             }
 

@@ -7,10 +7,8 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Scroll_Msg_Editor.Message_Structures;
-using Scroll_Msg_Editor.Sun_Communication_Tools;
-using static Scroll_Msg_Editor.Main_View.SunSpecCommTest;
+using Scroll_Msg_Editor.GALLATRO_Devices;
 using static Scroll_Msg_Editor.GALLATRO_Devices.FirmwareDatas;
-using static Scroll_Msg_Editor.Main_View.Product;
 namespace Scroll_Msg_Editor.Main_View
 {
     /// <summary>
@@ -106,11 +104,11 @@ namespace Scroll_Msg_Editor.Main_View
                     // Settings gets an empty default of the matching type. Any other product code
                     // keeps the previous Settings object. A null value would throw here because
                     // ProductCode is read without a check.
-                    if(Application.ProductCode.Value == (int)sysinfo.prod.BRANELOR_VTOR_5_G4)
+                    if(Application.ProductCode.Value == (int)sysinfo.prod.MCS_G4_APP)
                         Settings = new G4Settings();
-                    else if(Application.ProductCode.Value == (int)sysinfo.prod.BRANELOR_VTOR_5)
+                    else if(Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_APP)
                         Settings = new MatrixSettings();
-                    else if (Application.ProductCode.Value == (int)sysinfo.prod.BRANELOR_VTOR_5_FIXED)
+                    else if (Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_FIX_APP)
                         Settings = new MatrixFixedSettings();
                 }
             }
@@ -396,7 +394,7 @@ namespace Scroll_Msg_Editor.Main_View
                 byte[] LatestData = FirmwareDatas.GetLatestFirmware(Application.ProductCode);
                 if (LatestData != null)
                 {
-                    encoded = FlashStructure.AppendFlashStructureBlock(encoded, LatestData, FlashStructure.Type.BRANELOR_G4);
+                    encoded = FlashStructure.AppendFlashStructureBlock(encoded, LatestData, FlashStructure.Type.MCS_G4);
                     AppendApp = true;
                 }
             }
@@ -962,11 +960,11 @@ namespace Scroll_Msg_Editor.Main_View
                     HaveSettings = true;
                     byte[] settingsBytes = new byte[ee.Data.Length - 1];
                     Array.Copy(ee.Data, 1, settingsBytes, 0, settingsBytes.Length);
-                    if (Application.ProductCode.Value == (int)sysinfo.prod.BRANELOR_VTOR_5_G4)
+                    if (Application.ProductCode.Value == (int)sysinfo.prod.MCS_G4_APP)
                         Settings = new G4Settings(settingsBytes);
-                    else if (Application.ProductCode.Value == (int)sysinfo.prod.BRANELOR_VTOR_5)
+                    else if (Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_APP)
                         Settings = new MatrixSettings(settingsBytes);
-                    else if (Application.ProductCode.Value == (int)sysinfo.prod.BRANELOR_VTOR_5_FIXED)
+                    else if (Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_FIX_APP)
                         Settings = new MatrixFixedSettings(settingsBytes);
                 }
             };

@@ -436,6 +436,10 @@ namespace Scroll_Msg_Editor.Message_Structures {
         public event EventHandler DataUnsaved;
         public event PropertyChangedEventHandler PropertyChanged;
     }
+    /// <summary>
+    /// Marks the option objects a segment can show for editing: ScrollOption or FlashOption.
+    /// </summary>
+    interface ISubMessageOptions { }
     class ScrollOption : INotifyPropertyChanged, ISubMessageOptions {
         private DirectionEnum _Direction;
         public DirectionEnum Direction {

@@ -47,7 +47,7 @@ namespace CANIO_Setup.GUI.About
 
                 foreach(Scroll_Msg_Editor.GALLATRO_Devices.FirmwareData fdata in Scroll_Msg_Editor.GALLATRO_Devices.FirmwareDatas.FirmwareUpgrades)
                 {
-                    ret += new Scroll_Msg_Editor.sysinfo().get_prod((sysinfo.prod)fdata.Firmware.ProductCode.Value).Description + ": \t";
+                    ret += new sysinfo().get_prod((sysinfo.prod)fdata.Firmware.ProductCode.Value).Description + ": \t";
 
                     eHex.SourceInfo si = eHex.load_si(fdata.FileName);
                     if(si!=null)
