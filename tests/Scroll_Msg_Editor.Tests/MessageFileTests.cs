@@ -1,0 +1,65 @@
+using System.IO;
+using Scroll_Msg_Editor.Message_Structures;
+using Xunit;
+
+namespace Scroll_Msg_Editor.Tests
+{
+    public class MessageFileTests
+    {
+        [Fact]
+        public void SaveThenOpenGivesEveryFieldBack()
+        {
+            var file = new MessageFile();
+            var first = new Message { Name = "Shop ■" };
+            var segment = new SubMessage
+            {
+                MessageString = "Open ■ 9-5",
+                Font = SubMessage.FontEnum.FiveDot,
+                HorizontalAlignment = SubMessage.HorizontalAlignmentEnum.RightEdge,
+                VerticalAlignment = SubMessage.VerticalAlignmentEnum.Bottom,
+                DisplayTime = 300,
+            };
+            segment.IsScrollEnabled = true;
+            segment.Scroll.Direction = ScrollOption.DirectionEnum.Left;
+            segment.Scroll.Period = 500;
+            segment.Scroll.Loop = true;
+            segment.Scroll.HorizontalScrollSpace = 4;
+            segment.Scroll.VerticalScrollSpace = 2;
+            segment.IsFlashEnabled = true;
+            segment.Flash.ONTime = 700;
+            segment.Flash.OFFTime = 260;
+            first.SubMessages.Add(segment);
+            file.Messages.Add(first);
+            file.Messages.Add(new Message { Name = "Closed" });
+
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mdc");
+            try
+            {
+                MessageFileWriterReader.WriteMessageFile(path, file);
+                Assert.Equal(0x7F, File.ReadAllBytes(path)[12]);
+                MessageFile read = MessageFileWriterReader.ReadMessageFile(path);
+
+                Assert.Equal(path, read.FileName);
+                Assert.Equal(new[] { "Shop ■", "Closed" }, new[] { read.Messages[0].Name, read.Messages[1].Name });
+                Assert.Empty(read.Messages[1].SubMessages);
+                SubMessage back = Assert.Single(read.Messages[0].SubMessages);
+                Assert.Equal("Open ■ 9-5", back.MessageString);
+                Assert.Equal(SubMessage.FontEnum.FiveDot, back.Font);
+                Assert.Equal(SubMessage.HorizontalAlignmentEnum.RightEdge, back.HorizontalAlignment);
+                Assert.Equal(SubMessage.VerticalAlignmentEnum.Bottom, back.VerticalAlignment);
+                Assert.Equal(300, back.DisplayTime);
+                Assert.Equal(ScrollOption.DirectionEnum.Left, back.Scroll.Direction);
+                Assert.Equal(500, back.Scroll.Period);
+                Assert.True(back.Scroll.Loop);
+                Assert.Equal(4, back.Scroll.HorizontalScrollSpace);
+                Assert.Equal(2, back.Scroll.VerticalScrollSpace);
+                Assert.Equal(700, back.Flash.ONTime);
+                Assert.Equal(260, back.Flash.OFFTime);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
