@@ -1145,7 +1145,7 @@ namespace Scroll_Msg_Editor.Main_View
                 //Data ACK
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.file_datarx))
                 {
-                    DataACKFrame = ee.Data[2] as int? ?? 1000;
+                    DataACKFrame = ee.Data[2];
                     HaveDataACK = true;
                     ops.Enqueue(new OpTime("Data ACK: " + ee.Data[2].ToString(), watch.ElapsedMilliseconds));
                     return;
@@ -1153,7 +1153,7 @@ namespace Scroll_Msg_Editor.Main_View
                 //Send it again, they didn't get it
                 else if ((ee.Data[0] == (byte)pkt.NACK) && (ee.Data[1] == (byte)pkt.file_datarx))
                 {
-                    DataNACKFrame = ee.Data[2] as int? ?? 1000;
+                    DataNACKFrame = ee.Data[2];
                     HaveDataNACK = true;
                     ops.Enqueue(new OpTime("  Data NACK: " + ee.Data[2].ToString() + " (" + ee.Data[3].ToString() + ")", watch.ElapsedMilliseconds));
                     return;
@@ -1429,14 +1429,14 @@ namespace Scroll_Msg_Editor.Main_View
                  //Data ACK
                  if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.file2_datarx))
                  {
-                     DataACKFrame = ee.Data[2] as int? ?? 1000;
+                     DataACKFrame = ee.Data[2];
                      HaveDataACK = true;
                      return;
                  }
                  //Send it again, they didn't get it
                  else if ((ee.Data[0] == (byte)pkt.NACK) && (ee.Data[1] == (byte)pkt.file2_datarx))
                  {
-                     DataNACKFrame = ee.Data[2] as int? ?? 1000;
+                     DataNACKFrame = ee.Data[2];
                      HaveDataNACK = true;
                      //No check on saved because we verify in another step after write
                      return;
@@ -1584,7 +1584,7 @@ namespace Scroll_Msg_Editor.Main_View
                 //Data ACK
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.msg_datarx))
                 {
-                    DataACKFrame = ee.Data[2] as int? ?? 1000;
+                    DataACKFrame = ee.Data[2];
                     HaveDataACK = true;
                     ops.Enqueue(new OpTime("Data ACK: " + ee.Data[2].ToString(), watch.ElapsedMilliseconds));
                     return;
