@@ -9,29 +9,7 @@ namespace Scroll_Msg_Editor.Tests
         [Fact]
         public void SaveThenOpenGivesEveryFieldBack()
         {
-            var file = new MessageFile();
-            var first = new Message { Name = "Shop ■" };
-            var segment = new SubMessage
-            {
-                MessageString = "Open ■ 9-5",
-                Font = SubMessage.FontEnum.FiveDot,
-                HorizontalAlignment = SubMessage.HorizontalAlignmentEnum.RightEdge,
-                VerticalAlignment = SubMessage.VerticalAlignmentEnum.Bottom,
-                DisplayTime = 300,
-            };
-            segment.IsScrollEnabled = true;
-            segment.Scroll.Direction = ScrollOption.DirectionEnum.Left;
-            segment.Scroll.Period = 500;
-            segment.Scroll.Loop = true;
-            segment.Scroll.HorizontalScrollSpace = 4;
-            segment.Scroll.VerticalScrollSpace = 2;
-            segment.IsFlashEnabled = true;
-            segment.Flash.ONTime = 700;
-            segment.Flash.OFFTime = 260;
-            first.SubMessages.Add(segment);
-            file.Messages.Add(first);
-            file.Messages.Add(new Message { Name = "Closed" });
-
+            MessageFile file = Samples.TwoMessages();
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mdc");
             try
             {
@@ -43,7 +21,7 @@ namespace Scroll_Msg_Editor.Tests
                 Assert.Equal(new[] { "Shop ■", "Closed" }, new[] { read.Messages[0].Name, read.Messages[1].Name });
                 Assert.Empty(read.Messages[1].SubMessages);
                 SubMessage back = Assert.Single(read.Messages[0].SubMessages);
-                Assert.Equal("Open ■ 9-5", back.MessageString);
+                Assert.Equal("Open ■ 9-5 " + new string('x', 200), back.MessageString);
                 Assert.Equal(SubMessage.FontEnum.FiveDot, back.Font);
                 Assert.Equal(SubMessage.HorizontalAlignmentEnum.RightEdge, back.HorizontalAlignment);
                 Assert.Equal(SubMessage.VerticalAlignmentEnum.Bottom, back.VerticalAlignment);
