@@ -120,7 +120,7 @@ namespace mru
             // Rows come newest first, so those deleted past the limit are the oldest.
             foreach (DataRow dr in dt.Select())
             {
-                if (max++ > maxFiles)
+                if (max++ >= maxFiles)
                 {
                     dr.Delete();
                 }
