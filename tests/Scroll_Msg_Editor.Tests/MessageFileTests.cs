@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Scroll_Msg_Editor.Message_Structures;
 using Xunit;
@@ -33,6 +34,28 @@ namespace Scroll_Msg_Editor.Tests
                 Assert.Equal(2, back.Scroll.VerticalScrollSpace);
                 Assert.Equal(700, back.Flash.ONTime);
                 Assert.Equal(260, back.Flash.OFFTime);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void BrokenFilesAreRefused()
+        {
+            byte[] bytes = Samples.TwoMessages().ToBytes();
+            bytes[10] ^= 0x01;
+            Assert.Null(MessageFileWriterReader.GetMessageFile1(bytes));
+
+            string path = Path.GetTempFileName();
+            try
+            {
+                bytes[0] = 2;
+                File.WriteAllBytes(path, bytes);
+                Assert.Equal("Version Not Supported", Assert.Throws<Exception>(() => MessageFileWriterReader.ReadMessageFile(path)).Message);
+                File.WriteAllBytes(path, new byte[0]);
+                Assert.Equal("No data in file", Assert.Throws<Exception>(() => MessageFileWriterReader.ReadMessageFile(path)).Message);
             }
             finally
             {
