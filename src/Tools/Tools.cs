@@ -77,7 +77,7 @@ namespace Tools
 
         public bool CanExecute(object parameter)
         {
-            return canExecute == null || canExecute(parameter);
+            return canExecute(parameter);
         }
 
         public void Execute(object parameter)
