@@ -140,6 +140,21 @@ namespace Scroll_Msg_Editor.Tests
             }
         }
 
+        [Fact]
+        public void AFinishedJobLeavesNoHandlerOnTheSharedPort()
+        {
+            using (var sign = new SignStandIn(0x0D07, 7))
+            {
+                var port = new GALLATROSerialPort();
+                GALLATRODevice device = new PortInfo { PortName = sign.PortPath }.ToGALLATRODevice(port);
+                Run(device, device.GetInfo);
+                Run(device, () => device.WriteMessageFile(Samples.TwoMessages()));
+
+                GALLATRODevice missing = new PortInfo { PortName = "/dev/no-such-sign" }.ToGALLATRODevice(port);
+                Run(missing, missing.GetInfo, "*E*Device Unresponsive", "*I*Complete");
+            }
+        }
+
         private static void GetSettings(GALLATRODevice device)
         {
             Run(device, device.GetInfo);

@@ -270,7 +270,7 @@ namespace Scroll_Msg_Editor.Main_View
             }
             bool HaveInfo = false;
             //Grab a request from the device
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 // system_info_rx holds three 23-byte firmware records: primary bootloader at 13,
                 // secondary at 36 and application at 59. Each record is major, minor, two more
@@ -329,14 +329,16 @@ namespace Scroll_Msg_Editor.Main_View
                     SerialNumber = ee.Data[82] + (ee.Data[83] << 8) + (ee.Data[84] << 16);
                 }
             };
+            SerialPort.GALLATROPacketReceived += evtHandler;
             // Port errors are shown only while this worker is running.
-            SerialPort.ErrorOccurred += (snd, ee) =>
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) =>
             {
                 if(host.IsBusy)
                 {
                     host.ReportProgress(100, "*E*" + ee.Message); //No connection, no info
                 }
             };
+            SerialPort.ErrorOccurred += errHandler;
             //Wait for the response or we give up
             int x = 0;
             // Up to 5 requests 250 ms apart, about 1.25 s in all. A reply is only checked between
@@ -367,6 +369,8 @@ namespace Scroll_Msg_Editor.Main_View
                 host.ReportProgress(0, "*I*Disconnecting...");
                 SerialPort.Close();
             }
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             //100% Done
             host.ReportProgress(100, "*I*Complete");
         }
@@ -533,7 +537,7 @@ namespace Scroll_Msg_Editor.Main_View
             // Frames must arrive in order. A frame whose number is not the expected one is NACKed
             // and its bytes are dropped, so the device repeats it. The expected number is a byte
             // and wraps after 255.
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 //NACK Response to Header Request
                 if ((ee.Data[0] == (byte)pkt.NACK) && (ee.Data[1] == (byte)pkt.file_req))
@@ -585,7 +589,9 @@ namespace Scroll_Msg_Editor.Main_View
                     }
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             // Up to 5 requests, each waiting up to 1 s. A NACK stops further requests, but the
@@ -668,6 +674,8 @@ namespace Scroll_Msg_Editor.Main_View
                 host.ReportProgress(0, "*I*Disconnecting...");
                 SerialPort.Close();
             }
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             host.ReportProgress(100, "*I*Complete");
         }
         //See Above  -- THIS CODE NOT MODIFIED
@@ -748,7 +756,7 @@ namespace Scroll_Msg_Editor.Main_View
             //debug
             List<string> strings = new List<string>();
 
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 //NACK Response to Header Request
                 if ((ee.Data[0] == (byte)pkt.NACK) && (ee.Data[1] == (byte)pkt.file2_req))
@@ -797,7 +805,9 @@ namespace Scroll_Msg_Editor.Main_View
                     }
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             while (!HaveHdr && x < 5 && !host.CancellationPending && !HaveHdrNACK)
@@ -878,6 +888,8 @@ namespace Scroll_Msg_Editor.Main_View
                 host.ReportProgress(0, "*I*Disconnecting...");
                 SerialPort.Close();
             }
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             host.ReportProgress(100, "*I*Complete");
         }
         //See Above -- v1.21 modified
@@ -952,7 +964,7 @@ namespace Scroll_Msg_Editor.Main_View
 
             // The settings payload is everything after the opcode. Its type follows the product
             // code, and an unknown code leaves Settings as it was while still reporting success.
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 //Settings response
                 if (ee.Data[0] == (int)pkt.settings_rx)
@@ -968,7 +980,9 @@ namespace Scroll_Msg_Editor.Main_View
                         Settings = new MatrixFixedSettings(settingsBytes);
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             while (!HaveSettings && x < 5 && !host.CancellationPending)
@@ -1006,6 +1020,8 @@ namespace Scroll_Msg_Editor.Main_View
                 host.ReportProgress(0, "*I*Disconnecting...");
                 SerialPort.Close();
             }
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             host.ReportProgress(100, "*I*Complete");
         }
         //See Above -- v1.21 modified
@@ -1025,7 +1041,7 @@ namespace Scroll_Msg_Editor.Main_View
             timer.Elapsed += (sndr, ee) => { Timeout = true; };
             bool HaveSettingsACK = false;
             //Wait for the ACK
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 //ACK Response to the settings
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.settings_rx))
@@ -1033,7 +1049,9 @@ namespace Scroll_Msg_Editor.Main_View
                     HaveSettingsACK = true;
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             while (!HaveSettingsACK && x < 5 && !host.CancellationPending)
@@ -1077,6 +1095,8 @@ namespace Scroll_Msg_Editor.Main_View
                 host.ReportProgress(0, "*I*Disconnecting...");
                 SerialPort.Close();
             }
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             host.ReportProgress(100, "*I*Complete");
         }
         #endregion DoWorkers
@@ -1128,7 +1148,7 @@ namespace Scroll_Msg_Editor.Main_View
             bool HaveDataNACK = false;
             int DataNACKFrame = 1000;
             bool isComplete = false;
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 //Header ACK
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.file_hdrrx))
@@ -1164,7 +1184,9 @@ namespace Scroll_Msg_Editor.Main_View
 
 
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
 
@@ -1193,11 +1215,15 @@ namespace Scroll_Msg_Editor.Main_View
             if (HaveHdrNACK)
             {
                 host.ReportProgress(100, "*C*NACK");
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return false;
             }
             else if (!HaveHdrACK)
             {
                 host.ReportProgress(100, "*I*Device Unresponsive");
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return false;
             }
             else
@@ -1271,6 +1297,8 @@ namespace Scroll_Msg_Editor.Main_View
                     if (!HaveDataACK)
                     {
                         host.ReportProgress(100, "*E*Device Unresponsive");
+                        SerialPort.GALLATROPacketReceived -= evtHandler;
+                        SerialPort.ErrorOccurred -= errHandler;
                         return false;
                     }
                     index += count; //Bump to next chunk
@@ -1292,6 +1320,8 @@ namespace Scroll_Msg_Editor.Main_View
 
 
 
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return true;
             }
         }
@@ -1312,7 +1342,7 @@ namespace Scroll_Msg_Editor.Main_View
             bool haveNACK = false;
             bool isBusy = false;
             bool isDone = false;
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 //Header ACK
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.verify_req))
@@ -1333,7 +1363,9 @@ namespace Scroll_Msg_Editor.Main_View
                     isDone = true;
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             while (!haveACK && x < 5 && !host.CancellationPending && !haveNACK)
@@ -1360,11 +1392,15 @@ namespace Scroll_Msg_Editor.Main_View
             if (haveNACK)
             {
                 host.ReportProgress(100, "*C*NACK");
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return false;
             }
             else if (!haveACK)
             {
                 host.ReportProgress(100, "*I*Device Unresponsive");
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return false;
             }
             else
@@ -1389,6 +1425,8 @@ namespace Scroll_Msg_Editor.Main_View
                     
                     System.Threading.Thread.Sleep(1);
                 }
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return isDone;
             }
         }
@@ -1443,7 +1481,8 @@ namespace Scroll_Msg_Editor.Main_View
                  }
              };
             SerialPort.GALLATROPacketReceived += evtHandler;
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
 
@@ -1536,7 +1575,7 @@ namespace Scroll_Msg_Editor.Main_View
                     {
                         host.ReportProgress(100, "*E*Device Unresponsive");
                         success = false;
-                        // Break instead of return, so the receive handler is still removed below.
+                        // Break instead of return, so the handlers are still removed below.
                         break;
                     }
                     index += count; //Bump to next chunk
@@ -1545,9 +1584,10 @@ namespace Scroll_Msg_Editor.Main_View
                     ++framecheck;
                 }
             }
-            // This handler is detached so a later call does not leave it reacting to the next
-            // operation's packets.
+            // These handlers are detached so a later call does not leave them reacting to the next
+            // operation's packets and port errors.
             SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             return success;
         }
         /// <summary>
@@ -1573,7 +1613,7 @@ namespace Scroll_Msg_Editor.Main_View
             bool HaveHdrACK = false;
             bool HaveDataACK = false;
             int DataACKFrame = 1000;
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 //Header ACK
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.msg_hdrrx))
@@ -1590,7 +1630,9 @@ namespace Scroll_Msg_Editor.Main_View
                     return;
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             while (!HaveHdrACK && x < 5 && !host.CancellationPending)
@@ -1616,6 +1658,8 @@ namespace Scroll_Msg_Editor.Main_View
             if (!HaveHdrACK)
             {
                 host.ReportProgress(100, "*I*Device Unresponsive");
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return false;
             }
             else
@@ -1671,6 +1715,8 @@ namespace Scroll_Msg_Editor.Main_View
                     if (!HaveDataACK)
                     {
                         host.ReportProgress(100, "*E*Device Unresponsive");
+                        SerialPort.GALLATROPacketReceived -= evtHandler;
+                        SerialPort.ErrorOccurred -= errHandler;
                         return false;
                     }
                     index += count; //Bump to next chunk
@@ -1681,6 +1727,8 @@ namespace Scroll_Msg_Editor.Main_View
             }
             ops.Enqueue(new OpTime("Done", watch.ElapsedMilliseconds));
             //Done -- Don't wait for save to complete but trust it did
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             return true;
         }
         //Send commands and wait for ACK/NACK -- Check for timeouts as well
@@ -1698,7 +1746,7 @@ namespace Scroll_Msg_Editor.Main_View
             bool HaveEraseACK = false;
             bool HaveDone = false;
             bool HaveError = false;
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.file_erase))
                 {
@@ -1719,7 +1767,9 @@ namespace Scroll_Msg_Editor.Main_View
                     HaveDone = true;
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             while (!HaveEraseACK && x < 5 && !host.CancellationPending)
@@ -1739,6 +1789,8 @@ namespace Scroll_Msg_Editor.Main_View
             if (!HaveEraseACK)
             {
                 host.ReportProgress(100, "*E*Device Unresponsive");
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return false;
             }
             //Wait for the mem erase to complete, this can take a long time
@@ -1758,12 +1810,16 @@ namespace Scroll_Msg_Editor.Main_View
                 if (!HaveDone)
                 {
                     host.ReportProgress(100, "*E*Device Unresponsive");
+                    SerialPort.GALLATROPacketReceived -= evtHandler;
+                    SerialPort.ErrorOccurred -= errHandler;
                     return false;
                 }
                 //Check for erase success
                 else if (HaveError)
                 {
                     host.ReportProgress(100, "*E*Memory Erase Error");
+                    SerialPort.GALLATROPacketReceived -= evtHandler;
+                    SerialPort.ErrorOccurred -= errHandler;
                     return false;
                 }
                 else
@@ -1771,6 +1827,8 @@ namespace Scroll_Msg_Editor.Main_View
                     host.ReportProgress(100, "*I*Erase Done");
                 }
             }
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             return true;
         }
         //See Above -- v1.21 modified
@@ -1821,7 +1879,8 @@ namespace Scroll_Msg_Editor.Main_View
                 host.ReportProgress(254, "*C*RX: " + PacketToString(ee.Data));
             };
             SerialPort.GALLATROPacketReceived += evtHandler;
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             // Retries stop on either answer. A NACK is final and is not retried.
@@ -1900,8 +1959,9 @@ namespace Scroll_Msg_Editor.Main_View
                     host.ReportProgress(100, "*I*Erase Done");
                 }
             }
-            // Detached so this handler does not outlive the erase.
+            // Detached so these handlers do not outlive the erase.
             SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             return success;
         }
         //See Above -- v1.21 modified
@@ -1917,14 +1977,16 @@ namespace Scroll_Msg_Editor.Main_View
             timer.Elapsed += (sndr, ee) => { Timeout = true; };
             //Are we done yet...
             bool HaveResetACK = false;
-            SerialPort.GALLATROPacketReceived += (snd, ee) =>
+            EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 if ((ee.Data[0] == (byte)pkt.ACK) && (ee.Data[1] == (byte)pkt.restart))
                 {
                     HaveResetACK = true;
                 }
             };
-            SerialPort.ErrorOccurred += (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.GALLATROPacketReceived += evtHandler;
+            EventHandler<SerialPortTools.ErrorEventArgs> errHandler = (snd, ee) => { host.ReportProgress(100, "*E*" + ee.Message); };
+            SerialPort.ErrorOccurred += errHandler;
             //Make the request
             int x = 0;
             while (!HaveResetACK && x < 5 && !host.CancellationPending)
@@ -1944,10 +2006,14 @@ namespace Scroll_Msg_Editor.Main_View
             if (!HaveResetACK)
             {
                 host.ReportProgress(100, "*E*Device Unresponsive");
+                SerialPort.GALLATROPacketReceived -= evtHandler;
+                SerialPort.ErrorOccurred -= errHandler;
                 return false;
             }
             //Done
             host.ReportProgress(100, "*I*Done");
+            SerialPort.GALLATROPacketReceived -= evtHandler;
+            SerialPort.ErrorOccurred -= errHandler;
             return true;
         }
         #endregion Plumbing
