@@ -141,7 +141,7 @@ namespace SignDevice
                     break;
                 case ACK:
                     // The editor ACKs a header or a frame that it read; each ACK brings the next
-                    // frame, so frames still go out in order when it ACKs twice.
+                    // frame.
                     if (p[1] == FileHdr || p[1] == FileData || p[1] == File2Hdr || p[1] == File2Data)
                         SendNextFrame();
                     break;
