@@ -95,7 +95,7 @@ namespace Scroll_Msg_Editor.Tests
             {
                 GALLATRODevice device = Device(sign.PortPath);
                 Run(device, device.GetInfo);
-                MessageFile file = Samples.TwoMessages();
+                MessageFile file = Samples.EightMessages();
 
                 List<string> log = Run(device, () => device.WriteMessageFile(file));
                 Assert.DoesNotContain(log, line => line != null && line.StartsWith("*E*"));
@@ -114,7 +114,7 @@ namespace Scroll_Msg_Editor.Tests
             {
                 var port = new GALLATROSerialPort();
                 GALLATRODevice device = new PortInfo { PortName = sign.PortPath }.ToGALLATRODevice(port);
-                MessageFile file = Samples.TwoMessages();
+                MessageFile file = Samples.EightMessages();
 
                 // This write ends without "*I*Complete": it is done once the port is closed.
                 Run(device, () => device.WriteFile2(file, 16384), "*I*Disconnecting...");

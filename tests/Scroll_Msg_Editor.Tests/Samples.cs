@@ -34,5 +34,21 @@ namespace Scroll_Msg_Editor.Tests
             file.Messages.Add(new Message { Name = "Closed" });
             return file;
         }
+
+        /// <summary>
+        /// The two messages and six more of 240 characters: about 2 KB, eleven data frames,
+        /// so that a read takes well over a second.
+        /// </summary>
+        public static MessageFile EightMessages()
+        {
+            MessageFile file = TwoMessages();
+            for (int i = 0; i < 6; ++i)
+            {
+                var message = new Message { Name = "Long " + i };
+                message.SubMessages.Add(new SubMessage { MessageString = new string('x', 240) });
+                file.Messages.Add(message);
+            }
+            return file;
+        }
     }
 }

@@ -571,6 +571,7 @@ namespace Scroll_Msg_Editor.Main_View
                     else
                     {
                         strings.Add("Good");
+                        timer.Stop();
                         timer.Start();//Every time we receive a good packet start/restart the timer
                         //this means we have to have received data every timeout seconds
                         ++framecheck;
@@ -787,6 +788,7 @@ namespace Scroll_Msg_Editor.Main_View
                     else
                     {
                         strings.Add("Good");
+                        timer.Stop();
                         timer.Start();//Every time we receive a good packet start/restart the timer
                         //this means we have to have received data every timeout seconds
                         ++framecheck;
