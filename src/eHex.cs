@@ -267,9 +267,7 @@ public class eHex
                                     {
                                         case "ACID":    // Application Client ID
                                             // Any conversion exception here leaves the switch and
-                                            // the loop for the outer catch, which ends the load
-                                            // with whatever was parsed so far and without setting
-                                            // error.
+                                            // the loop for the outer catch, which sets error.
                                             si.App.Client = System.Convert.ToByte(wip);
                                             break;
                                         case "APID":    // Application Product ID
@@ -348,6 +346,7 @@ public class eHex
         }
         catch(Exception)
         {
+            error = true;
         }
 
 
@@ -381,7 +380,7 @@ public class eHex
 
             string str;
             int count = 0;
-            fr = new System.IO.StreamReader(aFile);
+            using (fr = new System.IO.StreamReader(aFile))
             // At most 13 lines are read, while load_ehex looks at up to 15 comment lines, so a
             // header that is longer than 13 lines is seen differently by the two readers.
             while (((str = fr.ReadLine()) != null) && (count < 13))
@@ -497,9 +496,8 @@ public class eHex
         bool IsData = false;
         int seg = 0;
 
-        // The scan always runs to 0x80000 and never reads end, so a region still open at that
-        // limit never gets an End and seg is not advanced for it.
-        for (uint i = start; i < 0x80000; i = i + 16)
+        // A region still open at end is closed there after the scan.
+        for (uint i = start; i < end; i = i + 16)
         {
 
             if (fl.used[i / 16])
@@ -530,6 +528,9 @@ public class eHex
                 }
             }
         }
+
+        if (IsData == true)
+            fr[seg].End = end;
 
         if (error)
         {

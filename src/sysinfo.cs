@@ -1861,10 +1861,10 @@ public class sysinfo
     public static int LocateMagicNum(byte[] flashdata, byte[] MagicNumber)
     {
         int offset = -1;
-        // The scan stops 8 bytes before the end so that the 8-byte comparison stays inside the
-        // array. Setting i to Length exits the loop at the first match. The result is -1 when no
-        // match is found. MagicNumber must have at least 8 bytes.
-        for (UInt32 i = 0; i < flashdata.Length - 8; i++)
+        // The last start tried is 8 bytes before the end, so that the 8-byte comparison stays
+        // inside the array. Setting i to Length exits the loop at the first match. The result is
+        // -1 when no match is found. MagicNumber must have at least 8 bytes.
+        for (UInt32 i = 0; i <= flashdata.Length - 8; i++)
         {
             if (flashdata[0 + i] == MagicNumber[0] &&
                     flashdata[1 + i] == MagicNumber[1] &&

@@ -21,7 +21,7 @@ namespace MCSC3
 
         public xmlset(string xmlFileName)
         {
-            filePath = xmlFileName;
+            filePath = Path.GetFullPath(xmlFileName);
             ds = new DataSet(Path.GetFileName(filePath));
 
             if (File.Exists(filePath))
@@ -31,7 +31,7 @@ namespace MCSC3
                 try
                 {
                     ds.ReadXml(filePath);
-                    foreach (DataTable dt in ds.Tables)
+                    foreach (DataTable dt in ds.Tables.Cast<DataTable>().ToList())
                     {
                         if (dt.TableName != tableName)
                         {
@@ -215,7 +215,7 @@ namespace MCSC3
             DataRow schema;
             schema = dt.NewRow();
             schema[colName] = Name;
-            // Stored as "True" or "False", which Convert.ToBoolean in GetBool(Name, Default) reads
+            // Stored as "True" or "False", which Convert.ToBoolean in both GetBool overloads reads
             // back.
             schema[colValue] = Value.ToString();
             dt.Rows.InsertAt(schema, 0);
@@ -223,9 +223,9 @@ namespace MCSC3
             save_xml();
         }
 
-        public short GetBool(string Name)
+        public bool GetBool(string Name)
         {
-            return Convert.ToInt16(dt.Select("SETTING= '" + EscapeFilterValue(Name) + "'").First()[colValue].ToString());
+            return Convert.ToBoolean(dt.Select("SETTING= '" + EscapeFilterValue(Name) + "'").First()[colValue].ToString());
         }
 
         public bool GetBool(string Name, bool Default)

@@ -42,14 +42,14 @@ namespace mru
 
         public MRU(string xmlFileName, byte mruMaxFiles)
         {
-            filePath = xmlFileName;
+            filePath = Path.GetFullPath(xmlFileName);
             maxFiles = mruMaxFiles;
 
             ds = new DataSet(Path.GetFileName(filePath));
             if (File.Exists(filePath))
             {
                 ds.ReadXml(filePath);
-                foreach (DataTable dt in ds.Tables)
+                foreach (DataTable dt in ds.Tables.Cast<DataTable>().ToList())
                 {
                     if (dt.TableName != tableName)
                     {
@@ -57,7 +57,9 @@ namespace mru
                     }
                 }
             }
-            else
+
+            // An empty list is written with no table, so one read back from it needs adding.
+            if (!ds.Tables.Contains(tableName))
             {
                 ds.Tables.Add(tableName);
             }
@@ -90,9 +92,10 @@ namespace mru
                 dr.Delete();
             }
 
-            // Unlike addPath, this raises no PathsListChanged.
             dt.AcceptChanges();
             save_xml();
+
+            _PathsListChanged?.Invoke(this, new PathListChangedEventArgs(Paths));
         }
 
         public void addPath(string FileName)

@@ -34,5 +34,31 @@ namespace Scroll_Msg_Editor.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void ListFilesWithAnotherTableNoRowsOrNoFolderAreRead()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "mru-" + Path.GetRandomFileName());
+            string path = Path.Combine(folder, "MRU.xml");
+            string bare = "MRU-" + Path.GetRandomFileName() + ".xml";
+            try
+            {
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(path, @"<MRU.xml><MRU><MRUPATH>C:\Signs\1.mdc</MRUPATH></MRU><WINDOW><TOP>10</TOP></WINDOW></MRU.xml>");
+                var recent = new MRU(path, 5);
+                Assert.Equal(new[] { @"C:\Signs\1.mdc" }, recent.Paths);
+
+                recent.deletePath(@"C:\Signs\1.mdc");
+                Assert.Empty(new MRU(path, 5).Paths);
+
+                new MRU(bare, 5).addPath(@"C:\Signs\2.mdc");
+                Assert.Equal(new[] { @"C:\Signs\2.mdc" }, new MRU(bare, 5).Paths);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                File.Delete(bare);
+            }
+        }
     }
 }
