@@ -53,6 +53,8 @@ namespace SignDevice
         /// <summary>The end of the line that the editor opens.</summary>
         public string PortPath => line.HostPath;
         public byte[] Settings { get; set; }
+        /// <summary>The application's version; firmware before 3.86 has no verify.</summary>
+        public (byte Major, byte Minor) Application { get; set; } = (3, 90);
         /// <summary>The G4's message file, null when erased.</summary>
         public byte[] MessageFile { get; private set; }
         /// <summary>The message last written to a matrix.</summary>
@@ -113,7 +115,7 @@ namespace SignDevice
                     Store(p);
                     break;
                 case VerifyReq:
-                    if (BlocksCheck())
+                    if (Application.CompareTo((3, 86)) >= 0 && BlocksCheck())
                     {
                         Send(ACK, VerifyReq);
                         Send(VerifyDone);
@@ -158,7 +160,7 @@ namespace SignDevice
             info[0] = InfoRx;
             Record(info, 13, 1, 0);
             Record(info, 36, 2, 0);
-            Record(info, 59, 3, 90);
+            Record(info, 59, Application.Major, Application.Minor);
             info[82] = (byte)SerialNumber;
             info[83] = (byte)(SerialNumber >> 8);
             info[84] = (byte)(SerialNumber >> 16);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Scroll_Msg_Editor.Main_View;
 using Xunit;
 
@@ -21,7 +22,20 @@ namespace Scroll_Msg_Editor.Tests
             Assert.Equal("Open Downward", settings.Orientation.Name);
             Assert.Equal("UART Over CAN", settings.Protocol.Name);
             bytes[0x1D] = 0xFB;
+            bytes[0x06] = 0;
             Assert.Equal("CAN", new MatrixSettings(bytes).Protocol.Name);
+            Assert.Equal(10, new MatrixSettings(bytes).NightBrightness);
+        }
+
+        [Fact]
+        public void DefaultSettingsOfferEveryOptionAndTheMinimumBrightness()
+        {
+            Assert.Equal(new[] { G4Settings.InvertEnum.Normal, G4Settings.InvertEnum.Invert }, new G4Settings().Orientations);
+            var matrix = new MatrixSettings();
+            Assert.Equal(new[] { "Open Downward", "Open Upward" }, matrix.Orientations.Select(x => x.Name));
+            Assert.Equal(new[] { "CAN", "UART Over CAN" }, matrix.Protocols.Select(x => x.Name));
+            Assert.Equal(10, matrix.DayBrightness);
+            Assert.Equal(10, matrix.NightBrightness);
         }
 
         [Fact]

@@ -105,6 +105,17 @@ namespace Scroll_Msg_Editor.Tests
                 Run(device, device.EraseMessageFile);
                 Assert.Null(Read(device, device.ReadMessageFile));
             }
+            // Firmware before 3.86 has no verify, so the write asks for none.
+            using (var sign = new SignStandIn(0x0D07, 1) { Application = (3, 0) })
+            {
+                GALLATRODevice device = Device(sign.PortPath);
+                Run(device, device.GetInfo);
+                MessageFile file = Samples.TwoMessages();
+
+                List<string> log = Run(device, () => device.WriteMessageFile(file));
+                Assert.DoesNotContain(log, line => line != null && line.StartsWith("*E*"));
+                Assert.Equal(file.ToBytes(), sign.MessageFile);
+            }
         }
 
         [Fact]

@@ -146,6 +146,7 @@ namespace Scroll_Msg_Editor.About
                 catch(Exception ex)
                 {
                     MessageBox.Show("Error Checking Update: " + ex.Message);
+                    return;
                 }
 
                 if(update)

@@ -1,6 +1,7 @@
 using Scroll_Msg_Editor.Main_View;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -157,9 +158,13 @@ namespace Scroll_Msg_Editor.GALLATRO_Devices
                         eHex.SourceInfo SrcInfo;
                         FirmwareData Temp = new FirmwareData();
                         Temp.Data = setup_flash(p, out SrcInfo);
-                        // Date and Time must form a string that Convert.ToDateTime can parse in
-                        // the current culture, otherwise Build throws.
-                        Temp.Firmware = new Scroll_Msg_Editor.Main_View.Firmware(new ProductCode(SrcInfo.App.Product, SrcInfo.App.Client), new Scroll_Msg_Editor.Main_View.Version(SrcInfo.App.Major, SrcInfo.App.Minor), Convert.ToDateTime(SrcInfo.App.Date + " " + SrcInfo.App.Time));
+                        // A file that does not load is left out.
+                        if (SrcInfo == null)
+                            continue;
+                        // Date and Time are written as "Mmm dd yyyy" and "hh:mm:ss" with English
+                        // month names, so they are read in the invariant culture, whatever the
+                        // machine's.
+                        Temp.Firmware = new Scroll_Msg_Editor.Main_View.Firmware(new ProductCode(SrcInfo.App.Product, SrcInfo.App.Client), new Scroll_Msg_Editor.Main_View.Version(SrcInfo.App.Major, SrcInfo.App.Minor), Convert.ToDateTime(SrcInfo.App.Date + " " + SrcInfo.App.Time, CultureInfo.InvariantCulture));
                         Temp.FileName = p;
                         _firmwares.Add(Temp);
                     }

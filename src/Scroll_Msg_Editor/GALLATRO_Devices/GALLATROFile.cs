@@ -160,8 +160,8 @@ namespace Scroll_Msg_Editor.GALLATRO_Devices
                 uts += data[6 + i] << (8 * i);
             }
 
-            Date = DateTimeOffset.FromUnixTimeSeconds(uts).DateTime.ToString("dd MMM yyyy");
-            Time = DateTimeOffset.FromUnixTimeSeconds(uts).DateTime.ToString("HH:mm:ss");
+            Date = DateTimeOffset.FromUnixTimeSeconds(uts).LocalDateTime.ToString("dd MMM yyyy");
+            Time = DateTimeOffset.FromUnixTimeSeconds(uts).LocalDateTime.ToString("HH:mm:ss");
 
             byte[] rtn = new byte[data.Length - 27];
             Array.Copy(data, 25, rtn, 0, rtn.Length);

@@ -124,8 +124,8 @@ namespace Scroll_Msg_Editor.Main_View
             Address = 0x01;
             Mode = ModeEnum.Handset;
             Orientation = InvertEnum.Normal;
-            // Only Modes is filled here; Orientations is left null by this constructor.
             Modes = new ObservableCollection<ModeEnum>(Enum.GetValues(typeof(ModeEnum)).Cast<ModeEnum>());
+            Orientations = new ObservableCollection<InvertEnum>(Enum.GetValues(typeof(InvertEnum)).Cast<InvertEnum>());
         }
 
         /// <summary>

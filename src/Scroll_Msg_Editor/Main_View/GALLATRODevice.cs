@@ -436,10 +436,10 @@ namespace Scroll_Msg_Editor.Main_View
                     SerialPort.Close();
                     return;
                 }
-                // Packs the version as (Major << 8) | Minor before comparing with MinVersion. For
-                // example, Major 1 and Minor 2 give 258. That is below 386, so verification is
+                // Packs the version as Major * 100 + Minor before comparing with MinVersion. For
+                // example, Major 3 and Minor 2 give 302. That is below 386, so verification is
                 // skipped and the pass counts as a success.
-                int Version = (Application.Version.Major << 8) | Application.Version.Minor;
+                int Version = Application.Version.Major * 100 + Application.Version.Minor;
                 int MinVersion = 386; //3.86
                 if (Version >= MinVersion)
                 {
@@ -460,9 +460,10 @@ namespace Scroll_Msg_Editor.Main_View
 
             }
             //Restart if we need to
-            if (AppendApp)
+            if (AppendApp && success)
             {
-                // The restart is sent only when a firmware image went out with the file.
+                // The restart is sent only when a firmware image went out with the file and a pass
+                // succeeded.
                 Restart(host);
             }
             //Cleanup -- Close port
@@ -619,7 +620,7 @@ namespace Scroll_Msg_Editor.Main_View
             {
                 host.ReportProgress(100, "*I*Request Cancelled");
             }
-            else if (!HaveHdr)
+            else if (!HaveHdr && !HaveHdrNACK)
             {
                 host.ReportProgress(100, "*E*Device Unresponsive");
             }
@@ -640,7 +641,7 @@ namespace Scroll_Msg_Editor.Main_View
                 {
                     // Percent of bytes received so far. For example, 150 of 300 gives 50. It is
                     // reported only when it changes, to avoid flooding the UI thread.
-                    int pct = (data.Count * 100) / Filesize;
+                    int pct = (data.Count * 100) / Math.Max(Filesize, 1);
 
                     if (pct != oldpct)
                     {
@@ -835,7 +836,7 @@ namespace Scroll_Msg_Editor.Main_View
             {
                 host.ReportProgress(100, "*I*Request Cancelled");
             }
-            else if (!HaveHdr)
+            else if (!HaveHdr && !HaveHdrNACK)
             {
                 host.ReportProgress(100, "*E*Device Unresponsive");
             }
@@ -853,7 +854,7 @@ namespace Scroll_Msg_Editor.Main_View
                 int oldpct = 0;
                 while (!HaveData && !Timeout)
                 {
-                    int pct = (data.Count * 100) / Filesize;
+                    int pct = (data.Count * 100) / Math.Max(Filesize, 1);
 
                     if (pct != oldpct)
                     {

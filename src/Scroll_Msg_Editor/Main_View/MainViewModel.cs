@@ -397,14 +397,14 @@ namespace Scroll_Msg_Editor.Main_View
         {
             bool ok = false;
             // Reading replaces the current file, so unsaved work is offered for saving first.
-            // Cancel leaves ok false and stops the read.
+            // Cancel, or a save that does not happen, leaves ok false and stops the read.
             if (MessageFile.UnSaved)
             {
                 MessageBoxResult result = MessageBox.Show("You have unsaved changes. Would you like to save?","Unsaved Changes",MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
                 if(result == MessageBoxResult.Yes)
                 {
                     Save();
-                    ok = true;
+                    ok = !MessageFile.UnSaved;
                 }
                 else if (result == MessageBoxResult.No)
                 {
@@ -539,14 +539,16 @@ namespace Scroll_Msg_Editor.Main_View
         }
         private void NewFileCMDHandler(object sender)
         {
-            // Cancel keeps the current file; Yes and No both start a blank one.
+            // Cancel keeps the current file, as does Yes when the save does not happen; otherwise
+            // Yes and No both start a blank one.
             if (MessageFile.UnSaved)
             {
                 MessageBoxResult result = MessageBox.Show("You have unsaved changes. Would you like to save?", "Unsaved Changes", MessageBoxButton.YesNoCancel, MessageBoxImage.Warning);
                 if(result == MessageBoxResult.Yes)
                 {
                     Save();
-                    MessageFile = new MessageFile();
+                    if (!MessageFile.UnSaved)
+                        MessageFile = new MessageFile();
                 }
                 else if(result == MessageBoxResult.No)
                 {
@@ -567,7 +569,7 @@ namespace Scroll_Msg_Editor.Main_View
                 if (result == MessageBoxResult.Yes)
                 {
                     Save();
-                    ok = true;
+                    ok = !MessageFile.UnSaved;
                 }
                 else if (result == MessageBoxResult.No)
                 {
@@ -763,7 +765,8 @@ namespace Scroll_Msg_Editor.Main_View
             pView.ShowDialog();
         }
         /// <summary>
-        /// Returns true when the window may close, and false only when the user cancels the prompt.
+        /// Returns true when the window may close, and false when the user cancels the prompt or the
+        /// save.
         /// </summary>
         public bool OnClosingHandler()
         {
@@ -773,7 +776,7 @@ namespace Scroll_Msg_Editor.Main_View
                 if (result == MessageBoxResult.Yes)
                 {
                     Save();
-                    return true;
+                    return !MessageFile.UnSaved;
                 }
                 else if (result == MessageBoxResult.No)
                 {

@@ -75,14 +75,14 @@ namespace Scroll_Msg_Editor.Main_View
             get => _DayBrightness;
             set
             {
+                // The clamp runs before the change check, so setting 5 while 10 is stored changes
+                // nothing.
+                if (value < minBrightness)
+                {
+                    value = minBrightness;
+                }
                 if (_DayBrightness != value)
                 {
-                    // The change check runs before clamping. Setting 5 while 10 is stored still
-                    // assigns 10 and raises PropertyChanged.
-                    if (value < minBrightness)
-                    {
-                        value = minBrightness;
-                    }
                     _DayBrightness = value;
                     OnPropertyChanged("DayBrightness");
                 }
@@ -97,12 +97,12 @@ namespace Scroll_Msg_Editor.Main_View
             get => _NightBrightness;
             set
             {
+                if (value < minBrightness)
+                {
+                    value = minBrightness;
+                }
                 if (_NightBrightness != value)
                 {
-                    if (value < minBrightness)
-                    {
-                        value = minBrightness;
-                    }
                     _NightBrightness = value;
                     OnPropertyChanged("NightBrightness");
                 }
@@ -353,12 +353,11 @@ namespace Scroll_Msg_Editor.Main_View
         /// </summary>
         public MatrixSettings()
         {
-            // Orientations and Protocols stay null here; only the byte-array constructor fills
-            // them.
+            Orientations = new ObservableCollection<CustomEnum>(CustomEnums);
+            Protocols = new ObservableCollection<CustomEnum>(CustomProtocolEnums);
             Orientation = CustomEnums[0x00];
             Protocol = CustomProtocolEnums[0x00];
-            // The backing field already holds 0, so this assignment fails the change check and the
-            // clamp never runs. Brightness stays 0 until another value is set.
+            // The setters raise 0 to the minimum of 10.
             DayBrightness = 0x00;
             NightBrightness = 0x00;
         }
@@ -393,8 +392,7 @@ namespace Scroll_Msg_Editor.Main_View
                         }
                         break;
                     case 0x05:
-                        // The backing field starts at 0, so a stored 0 stays 0, while 1 through 9
-                        // are raised to 10 by the setter.
+                        // 0 through 9 are raised to 10 by the setter.
                         DayBrightness = data[cnt];
                         break;
                     case 0x06:

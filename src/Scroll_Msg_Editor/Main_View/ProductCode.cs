@@ -65,8 +65,8 @@ namespace Scroll_Msg_Editor.Main_View
         }
 
         /// <summary>
-        /// Hash code derived from components (product and client).
+        /// Hash code derived from the combined <see cref="Value"/>, as equality is.
         /// </summary>
-        public override int GetHashCode() => unchecked(17 * 23 + Product.GetHashCode()) * 23 + Client.GetHashCode();
+        public override int GetHashCode() => Value.GetHashCode();
     }
 }

@@ -48,6 +48,8 @@ namespace Scroll_Msg_Editor.Message_Editor_View {
                     // The payload is the item's DataContext, which the drop handler looks up in
                     // Items.
                     DragDrop.DoDragDrop(DragItem, DragItem.DataContext, DragDropEffects.Move);
+                    // The drag has ended, dropped or not, so the next move starts none.
+                    DragItem = null;
                     IsBeingDragged = true;
                 }
             }

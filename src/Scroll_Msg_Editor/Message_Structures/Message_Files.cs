@@ -28,6 +28,7 @@ namespace Scroll_Msg_Editor.Message_Structures {
 
             if (data[0] == 1) {
                 var msgFile = GetMessageFile1(data);
+                if (msgFile == null) throw new Exception("File Invalid");
                 msgFile.FileName = Path;
                 return msgFile;
             } else
@@ -292,8 +293,10 @@ namespace Scroll_Msg_Editor.Message_Structures {
                     if (DataUnsaved != null) DataUnsaved(this, new EventArgs());
                     if (Scroll != null) {
                         // Forwards changes inside the option as this sub-message's DataUnsaved,
-                        // with the option as sender.
-                        Scroll.DataUnsaved += delegate (object sender, EventArgs e) { if (DataUnsaved != null) DataUnsaved(sender, e); };
+                        // with the option as sender. The option comes back when scroll is turned
+                        // on again, so the handler is taken off first and forwards once.
+                        Scroll.DataUnsaved -= OptionDataUnsaved;
+                        Scroll.DataUnsaved += OptionDataUnsaved;
                     }
                 }
             }
@@ -309,7 +312,8 @@ namespace Scroll_Msg_Editor.Message_Structures {
                     OnPropertyChanged(nameof(Flash));
                     if (DataUnsaved != null) DataUnsaved(this, new EventArgs());
                     if (Flash != null) {
-                        Flash.DataUnsaved += delegate (object sender, EventArgs e) { if (DataUnsaved != null) DataUnsaved(sender, e); };
+                        Flash.DataUnsaved -= OptionDataUnsaved;
+                        Flash.DataUnsaved += OptionDataUnsaved;
                     }
                 }
             }
@@ -425,6 +429,7 @@ namespace Scroll_Msg_Editor.Message_Structures {
         public ICommand FlashOptionsCMD { get; set; }
 
         void OnPropertyChanged(string PropertyName) { PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(PropertyName)); }
+        void OptionDataUnsaved(object sender, EventArgs e) { if (DataUnsaved != null) DataUnsaved(sender, e); }
         private void FlashOptionsCMDHandler(object obj) {
             ScrollFlashOptions = Flash;
         }
