@@ -149,7 +149,8 @@ namespace SerialPortTools
         public virtual event EventHandler<SerialDataEventArgs> DataReceived;
 
         /// <summary>
-        /// Each add also hooks a forwarding lambda onto the monitor's event.
+        /// Each add also hooks the forwarding handler onto the monitor's event, taking it off first
+        /// so that it is there once.
         /// </summary>
         public event EventHandler<PortsChangedArgs> PortsChanged
         {
@@ -159,7 +160,8 @@ namespace SerialPortTools
 
                 if (this.SerialMonitor != null)
                 {
-                    this.SerialMonitor.PortsChanged += (sender, e) => { this._PortsChanged?.Invoke(sender, e); };
+                    this.SerialMonitor.PortsChanged -= PortsChangedHandler;
+                    this.SerialMonitor.PortsChanged += PortsChangedHandler;
                 }
             }
             remove
@@ -169,6 +171,11 @@ namespace SerialPortTools
         }
 
         private event EventHandler<PortsChangedArgs> _PortsChanged;
+
+        private void PortsChangedHandler(object sender, PortsChangedArgs e)
+        {
+            this._PortsChanged?.Invoke(sender, e);
+        }
 
         public event EventHandler<MonitoredPortChangedArgs> MonitoredDeviceChanged
         {

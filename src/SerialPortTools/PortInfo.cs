@@ -39,6 +39,7 @@ namespace SerialPortTools
                 if (this.DeviceID != converted.DeviceID) { answer = false; }
                 if (this.Name != converted.Name) { answer = false; }
                 if (this.PortName != converted.PortName) { answer = false; }
+                if (this.PNPDeviceID != converted.PNPDeviceID) { answer = false; }
                 if (this.BusReportedDeviceDescription != converted.BusReportedDeviceDescription) { answer = false; }
 
                 return answer;
@@ -51,8 +52,9 @@ namespace SerialPortTools
 
         public override int GetHashCode()
         {
-            // unchecked lets the multiply-add chain wrap around on overflow instead of throwing.
-            return unchecked(((((((17 * 23 + this.Caption.GetHashCode()) * 23 + this.Description.GetHashCode()) * 23 + this.DeviceID.GetHashCode()) * 23 + this.Name.GetHashCode()) * 23 + this.PortName.GetHashCode()) * 23 + this.PNPDeviceID.GetHashCode()) * 23 + this.BusReportedDeviceDescription.GetHashCode());
+            // unchecked lets the multiply-add chain wrap around on overflow instead of throwing. A
+            // null field hashes as 0.
+            return unchecked(((((((17 * 23 + (this.Caption?.GetHashCode() ?? 0)) * 23 + (this.Description?.GetHashCode() ?? 0)) * 23 + (this.DeviceID?.GetHashCode() ?? 0)) * 23 + (this.Name?.GetHashCode() ?? 0)) * 23 + (this.PortName?.GetHashCode() ?? 0)) * 23 + (this.PNPDeviceID?.GetHashCode() ?? 0)) * 23 + (this.BusReportedDeviceDescription?.GetHashCode() ?? 0));
         }
     }
 }

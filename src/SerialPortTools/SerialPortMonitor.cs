@@ -45,10 +45,15 @@ namespace SerialPortTools
         public event EventHandler<MonitoredPortChangedArgs> MonitoredPortChanged;
 
         /// <summary>
-        /// Created in MonitorDeviceChanges and stopped by CleanUp.
+        /// Created in MonitorDeviceChanges and stopped and disposed by CleanUp.
         /// </summary>
         private ManagementEventWatcher arrival,removal;
         private System.Timers.Timer ArrRemTimer;
+
+        /// <summary>
+        /// Guards SerialPorts, which the timer handler replaces, so it cannot be locked itself.
+        /// </summary>
+        private readonly object SerialPortsLock = new object();
 
         /// <summary>
         /// Incremented once per debounced check.
@@ -88,6 +93,10 @@ namespace SerialPortTools
         {
             this.arrival.Stop();
             this.removal.Stop();
+            this.arrival.Dispose();
+            this.removal.Dispose();
+            this.ArrRemTimer.Stop();
+            this.ArrRemTimer.Dispose();
         }
 
         /// <summary>
@@ -113,9 +122,9 @@ namespace SerialPortTools
         public static PortInfo[] GetAvailableSerialPorts()
         {
             // Every call runs a full WMI query, plus a SetupAPI lookup per port on newer systems.
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2",
            "SELECT * FROM Win32_PnPEntity WHERE ClassGuid = '{4d36e978-e325-11ce-bfc1-08002be10318}'");
-            ManagementObjectCollection recs = searcher.Get();
+            using ManagementObjectCollection recs = searcher.Get();
 
             List<PortInfo> portinfo = new List<PortInfo>();
 
@@ -181,8 +190,7 @@ namespace SerialPortTools
             }
             catch (ManagementException)
             {
-                while(true)
-                { }
+                throw;
             }
         }
 
@@ -270,7 +278,7 @@ namespace SerialPortTools
             PortInfo[] newinfo;
 
             //Locks the List so that no other background thread can access it.
-            lock (this.SerialPorts)
+            lock (this.SerialPortsLock)
             {
                 //Gets the new list of serial ports.
                 newinfo = SerialPortMonitor.GetAvailableSerialPorts();

@@ -70,6 +70,7 @@ namespace SerialPortTools
                     if (rxdata.Count > 1000)
                     {
                         DataReceived?.Invoke(this, new SerialDataEventArgs(rxdata.ToArray()));
+                        rxdata.Clear();
                     }
                 }
 
@@ -124,7 +125,6 @@ namespace SerialPortTools
                                     // payload bytes.
                                     rx_length = (ushort)(rx_data.ElementAt(4) + rx_data.ElementAt(5) * 256);
                                     rx_frame = (ushort)(rx_data.ElementAt(6) + rx_data.ElementAt(7) * 256);
-                                    rx_source = 0;
                                     // A header announcing no payload is not delivered; its STX is
                                     // dropped like any other mismatch.
                                     if (rx_length > 0)

@@ -33,7 +33,7 @@ namespace System.Management
         internal ManagementObject(Dictionary<string, object> properties) : base(properties) { }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : ComponentModel.Component
     {
         private readonly string query;
 
@@ -131,7 +131,7 @@ namespace System.Management
     /// Watches the link folder for the Win32_DeviceChangeEvent that its query names: EventType = 2
     /// for a link that appears, EventType = 3 for one that goes. A missing folder watches nothing.
     /// </summary>
-    public class ManagementEventWatcher
+    public class ManagementEventWatcher : ComponentModel.Component
     {
         private readonly EventQuery query;
         private FileSystemWatcher watcher;
@@ -160,6 +160,12 @@ namespace System.Management
         {
             watcher?.Dispose();
             watcher = null;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            Stop();
+            base.Dispose(disposing);
         }
     }
 }

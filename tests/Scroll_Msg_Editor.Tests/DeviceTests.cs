@@ -227,11 +227,19 @@ namespace Scroll_Msg_Editor.Tests
             {
                 using (var sign = new SignStandIn(0x0D07, 6))
                 {
+                    var port = new GALLATROSerialPort();
+                    int first = 0, second = 0;
+                    port.PortsChanged += (sender, e) => Interlocked.Increment(ref first);
+                    port.PortsChanged += (sender, e) => Interlocked.Increment(ref second);
                     string link = Path.Combine(folder, "usb-GALLATRO_MCS-G4-if00");
                     File.CreateSymbolicLink(link, sign.PortPath);
-                    GALLATRODevice device = ImprovedSerialPort.GetPortInfos().Single().ToGALLATRODevice(new GALLATROSerialPort());
+                    GALLATRODevice device = ImprovedSerialPort.GetPortInfos().Single().ToGALLATRODevice(port);
                     Run(device, device.GetInfo);
                     Assert.Equal(6, device.SerialNumber);
+                    // Each subscriber hears of the new port once.
+                    SpinWait.SpinUntil(() => first > 0, 5000);
+                    Thread.Sleep(300);
+                    Assert.Equal((1, 1), (first, second));
                     var unplugged = new ManualResetEventSlim();
                     device.DeviceDisconnected += (sender, e) => unplugged.Set();
 
