@@ -1,11 +1,12 @@
 // Stand-in for a sign controller (MCS-G4, MCS-MATRIX flip and fixed, MCS-TSC, MCS-GDU), for the
-// tests. It sits on the sign's end of a pty pair, takes the editor's packets framed by the
-// editor's own GALLATROSerialPort and answers them as the device does, keeping its memory in this
-// object: the G4's message file, the TSC and GDU flash by address, the matrix's message and the
-// settings.
+// tests. It sits on the sign's end of a pty pair, splits what the editor sends into its packets
+// and answers them as the device does, framed by the editor's own GALLATROSerialPort, keeping its
+// memory in this object: the G4's message file, the TSC and GDU flash by address, the matrix's
+// message and the settings.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO.Ports;
 using System.Linq;
 using System.Text;
 using SerialPortTools;
@@ -22,6 +23,7 @@ namespace SignDevice
 
         private readonly PtyPair line;
         private readonly GALLATROSerialPort port;
+        private readonly List<byte> inbox = new List<byte>();
         private readonly DateTime built = DateTime.Now;
         private readonly Dictionary<uint, byte[]> flash = new Dictionary<uint, byte[]>();
         private byte[] blocks;
@@ -41,11 +43,11 @@ namespace SignDevice
             SerialNumber = serialNumber;
             Settings = new byte[productCode == 0x0D07 ? 6 : 30];
             line = new PtyPair();
-            port = new GALLATROSerialPort();
+            port = new SignPort();
             port.Port = line.SignPath;
             if (!port.Open())
                 throw new InvalidOperationException("the sign's end of the line did not open");
-            port.GALLATROPacketReceived += Answer;
+            port.SerialPort.DataReceived += ReadFrames;
         }
 
         public int ProductCode { get; }
@@ -70,9 +72,68 @@ namespace SignDevice
 
         private static uint UInt32At(byte[] data, int index) => BitConverter.ToUInt32(data, index);
 
-        private void Answer(object sender, SerialDataEventArgs e)
+        /// <summary>
+        /// The sign's end takes what has come in a whole burst at a time: the port's own reads go
+        /// a byte at a time, about a millisecond each here, and a 200-byte frame would then take
+        /// the editor's whole wait for its ACK.
+        /// </summary>
+        private sealed class SignPort : GALLATROSerialPort
         {
-            byte[] p = e.Data;
+            public SignPort()
+            {
+                SerialPort.DataReceived -= Receive;
+            }
+        }
+
+        /// <summary>
+        /// Splits what has come into the editor's frames: STX, frame number, 16-bit length from
+        /// STX to ETX, header CRC, payload, payload CRC, ETX. Each CRC run ends at 0.
+        /// </summary>
+        private void ReadFrames(object sender, SerialDataReceivedEventArgs e)
+        {
+            lock (inbox)
+            {
+                try
+                {
+                    var burst = new byte[port.SerialPort.BytesToRead];
+                    inbox.AddRange(burst.Take(port.SerialPort.Read(burst, 0, burst.Length)));
+                }
+                catch (InvalidOperationException)
+                {
+                    return;
+                }
+                while (inbox.Count > 0)
+                {
+                    int start = inbox.IndexOf(0x02);
+                    inbox.RemoveRange(0, start < 0 ? inbox.Count : start);
+                    if (inbox.Count < 6)
+                        return;
+                    int length = inbox[2] | inbox[3] << 8;
+                    bool header = Crc(1, 6) == 0 && length >= 9;
+                    if (header && inbox.Count < length)
+                        return;
+                    if (header && inbox[length - 1] == 0x03 && Crc(1, length - 1) == 0)
+                    {
+                        byte[] packet = inbox.GetRange(6, length - 9).ToArray();
+                        inbox.RemoveRange(0, length);
+                        Answer(packet);
+                    }
+                    else
+                        inbox.RemoveAt(0);
+                }
+            }
+        }
+
+        private ushort Crc(int from, int to)
+        {
+            ushort crc = 0;
+            for (int i = from; i < to; i++)
+                crc = GALLATROSerialPort.crc_ccitt_update(crc, inbox[i]);
+            return crc;
+        }
+
+        private void Answer(byte[] p)
+        {
             switch (p[0])
             {
                 case InfoReq:
