@@ -89,12 +89,12 @@ namespace MCSC3
             }
 
             dt.AcceptChanges();
-            DataRow schema;
-            schema = dt.NewRow();
-            schema[colName] = Name;
+            DataRow row;
+            row = dt.NewRow();
+            row[colName] = Name;
             // Stored as tick digits, which parse back regardless of culture; the Kind is not kept.
-            schema[colValue] = Value.Ticks.ToString();
-            dt.Rows.InsertAt(schema, 0);
+            row[colValue] = Value.Ticks.ToString();
+            dt.Rows.InsertAt(row, 0);
             dt.AcceptChanges();
             save_xml();
         }
@@ -134,11 +134,11 @@ namespace MCSC3
             }
 
             dt.AcceptChanges();
-            DataRow schema;
-            schema = dt.NewRow();
-            schema[colName] = Name;
-            schema[colValue] = Value;
-            dt.Rows.InsertAt(schema, 0);
+            DataRow row;
+            row = dt.NewRow();
+            row[colName] = Name;
+            row[colValue] = Value;
+            dt.Rows.InsertAt(row, 0);
             dt.AcceptChanges();
             save_xml();
         }
@@ -173,11 +173,11 @@ namespace MCSC3
             }
 
             dt.AcceptChanges();
-            DataRow schema;
-            schema = dt.NewRow();
-            schema[colName] = Name;
-            schema[colValue] = Value.ToString();
-            dt.Rows.InsertAt(schema, 0);
+            DataRow row;
+            row = dt.NewRow();
+            row[colName] = Name;
+            row[colValue] = Value.ToString();
+            dt.Rows.InsertAt(row, 0);
             dt.AcceptChanges();
             save_xml();
         }
@@ -212,13 +212,13 @@ namespace MCSC3
             }
 
             dt.AcceptChanges();
-            DataRow schema;
-            schema = dt.NewRow();
-            schema[colName] = Name;
+            DataRow row;
+            row = dt.NewRow();
+            row[colName] = Name;
             // Stored as "True" or "False", which Convert.ToBoolean in both GetBool overloads reads
             // back.
-            schema[colValue] = Value.ToString();
-            dt.Rows.InsertAt(schema, 0);
+            row[colValue] = Value.ToString();
+            dt.Rows.InsertAt(row, 0);
             dt.AcceptChanges();
             save_xml();
         }

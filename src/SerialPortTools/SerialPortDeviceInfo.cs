@@ -138,7 +138,7 @@ namespace SerialPortTools
         /// True for Windows NT version 6.0 and above. GetAvailableSerialPorts uses it to decide
         /// whether to call SetupDiGetDeviceProperty.
         /// </summary>
-        public static bool IsOSVistaOrHiger
+        public static bool IsOSVistaOrHigher
         {
             get
             {

@@ -143,7 +143,7 @@ namespace SerialPortTools
                 // null.
                 try { temp.PortName = subs[1]; } catch { }    // gets us the COM Port Num as a string
                 temp.PNPDeviceID = (string)P["PNPDeviceID"];
-                if (SerialPortDeviceInfo.IsOSVistaOrHiger)
+                if (SerialPortDeviceInfo.IsOSVistaOrHigher)
                 {
                     temp.BusReportedDeviceDescription = SerialPortDeviceInfo.GetBusReportedDescription(temp.PNPDeviceID);
                 }

@@ -525,7 +525,7 @@ namespace SerialPortTools
 
                                         // Raised on the search thread. Handler exceptions are
                                         // caught inside, so the search continues.
-                                        GALLATROPacketReceviedCall(tmp_bytes);
+                                        GALLATROPacketReceivedCall(tmp_bytes);
 
                                         for (int loop1 = 0; loop1 < rx_length; loop1++) rx_data.TryDequeue(out b); //Clear Contents
                                         rx_stage = 0;
@@ -558,7 +558,7 @@ namespace SerialPortTools
             }
         }
 
-        private void GALLATROPacketReceviedCall(byte[] data)
+        private void GALLATROPacketReceivedCall(byte[] data)
         {
             try
             {

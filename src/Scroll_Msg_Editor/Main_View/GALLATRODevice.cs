@@ -273,49 +273,49 @@ namespace Scroll_Msg_Editor.Main_View
             EventHandler<SerialPortTools.SerialDataEventArgs> evtHandler = (snd, ee) =>
             {
                 // system_info_rx holds three 23-byte firmware records: primary bootloader at 13,
-                // secondary at 36 and application at 59. Each record is major, minor, two more
-                // version bytes, 11 bytes of date text and 8 bytes of time text. The serial number
+                // secondary at 36 and application at 59. Each record is client, product, major,
+                // minor, 11 bytes of date text and 8 bytes of time text. The serial number
                 // follows at 82..84.
                 if (ee.Data[0] == (byte)pkt.system_info_rx)  //Only check for current info
                 {
                     HaveInfo = true;
-                    int VersionMajor = ee.Data[13];
-                    int VersionMinor = ee.Data[14];
-                    int VersionDay = ee.Data[15];
-                    int VersionMonth = ee.Data[16];
-                    byte[] Name = new byte[11];
-                    System.Array.Copy(ee.Data, 17, Name, 0, 11);
+                    int Client = ee.Data[13];
+                    int Product = ee.Data[14];
+                    int Major = ee.Data[15];
+                    int Minor = ee.Data[16];
+                    byte[] DateBytes = new byte[11];
+                    System.Array.Copy(ee.Data, 17, DateBytes, 0, 11);
                     // Encoding.Default is the system ANSI code page. The joined date and time text
                     // is parsed with the current culture, and a parse failure leaves BuildDate
                     // null instead of failing the info request.
-                    string date = System.Text.Encoding.Default.GetString(Name);
+                    string date = System.Text.Encoding.Default.GetString(DateBytes);
                     byte[] Time = new byte[8];
                     System.Array.Copy(ee.Data, 28, Time, 0, 8);
                     date += " " + System.Text.Encoding.Default.GetString(Time);
                     DateTime? BuildDate;
                     try { BuildDate = Convert.ToDateTime(date); }
                     catch (Exception) { BuildDate = null; }
-                    PrimaryBootloader = new Firmware(new ProductCode(VersionMinor, VersionMajor), new Version(VersionDay, VersionMonth), BuildDate);
-                    VersionMajor = ee.Data[36];
-                    VersionMinor = ee.Data[37];
-                    VersionDay = ee.Data[38];
-                    VersionMonth = ee.Data[39];
-                    Name = new byte[11];
-                    System.Array.Copy(ee.Data, 40, Name, 0, 11);
-                    date = System.Text.Encoding.Default.GetString(Name);
+                    PrimaryBootloader = new Firmware(new ProductCode(Product, Client), new Version(Major, Minor), BuildDate);
+                    Client = ee.Data[36];
+                    Product = ee.Data[37];
+                    Major = ee.Data[38];
+                    Minor = ee.Data[39];
+                    DateBytes = new byte[11];
+                    System.Array.Copy(ee.Data, 40, DateBytes, 0, 11);
+                    date = System.Text.Encoding.Default.GetString(DateBytes);
                     Time = new byte[8];
                     System.Array.Copy(ee.Data, 51, Time, 0, 8);
                     date += " " + System.Text.Encoding.Default.GetString(Time);
                     try { BuildDate = Convert.ToDateTime(date); }
                     catch (Exception) { BuildDate = null; }
-                    SecondaryBootloader = new Firmware(new ProductCode(VersionMinor, VersionMajor), new Version(VersionDay, VersionMonth), BuildDate);
-                    VersionMajor = ee.Data[59];
-                    VersionMinor = ee.Data[60];
-                    VersionDay = ee.Data[61];
-                    VersionMonth = ee.Data[62];
-                    Name = new byte[11];
-                    System.Array.Copy(ee.Data, 63, Name, 0, 11);
-                    date = System.Text.Encoding.Default.GetString(Name);
+                    SecondaryBootloader = new Firmware(new ProductCode(Product, Client), new Version(Major, Minor), BuildDate);
+                    Client = ee.Data[59];
+                    Product = ee.Data[60];
+                    Major = ee.Data[61];
+                    Minor = ee.Data[62];
+                    DateBytes = new byte[11];
+                    System.Array.Copy(ee.Data, 63, DateBytes, 0, 11);
+                    date = System.Text.Encoding.Default.GetString(DateBytes);
                     Time = new byte[8];
                     System.Array.Copy(ee.Data, 74, Time, 0, 8);
                     date += " " + System.Text.Encoding.Default.GetString(Time);
@@ -323,7 +323,7 @@ namespace Scroll_Msg_Editor.Main_View
                     catch (Exception) { BuildDate = null; }
                     // Application is assigned last because its setter picks the default Settings
                     // type from the product code.
-                    Application = new Firmware(new ProductCode(VersionMinor, VersionMajor), new Version(VersionDay,VersionMonth), BuildDate);
+                    Application = new Firmware(new ProductCode(Product, Client), new Version(Major,Minor), BuildDate);
                     // A 24-bit little-endian serial number. For example, bytes 0x10 0x27 0x00 give
                     // 16 + 39*256 = 10000.
                     SerialNumber = ee.Data[82] + (ee.Data[83] << 8) + (ee.Data[84] << 16);
@@ -2073,13 +2073,13 @@ namespace Scroll_Msg_Editor.Main_View
         /// The raw bytes go into Data. The worker writes Encoded and sizes the erase from it, so
         /// the two must describe the same file.
         /// </summary>
-        public void WriteFile2(MessageFile file, UInt32 flashLoction)
+        public void WriteFile2(MessageFile file, UInt32 flashLocation)
         {
             if (!WriteFile2Worker.IsBusy)
             {
                 GALLATRO_Devices.GALLATROFile msgFile = new GALLATRO_Devices.GALLATROFile();
                 msgFile.Data = file.ToBytes();
-                WriteFile2Worker.RunWorkerAsync(new object[] { flashLoction, msgFile });
+                WriteFile2Worker.RunWorkerAsync(new object[] { flashLocation, msgFile });
             }
         }
         public void WriteMessage(Message message)
@@ -2102,10 +2102,10 @@ namespace Scroll_Msg_Editor.Main_View
             if (!EraseMessageFileWorker.IsBusy)
                 EraseMessageFileWorker.RunWorkerAsync();
         }
-        public void EraseFile2(UInt32 flashLoction)
+        public void EraseFile2(UInt32 flashLocation)
         {
             if (!EraseFile2Worker.IsBusy)
-                EraseFile2Worker.RunWorkerAsync(flashLoction);
+                EraseFile2Worker.RunWorkerAsync(flashLocation);
         }
         public void GetSettings()
         {

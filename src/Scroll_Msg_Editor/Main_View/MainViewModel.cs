@@ -295,7 +295,7 @@ namespace Scroll_Msg_Editor.Main_View
             // the progress handler clear and fill it.
             Lines = new List<string>();
             AboutCMD = new Tools.ExecuteCommand(AboutCMDHandler, delegate (object e) { return true; });
-            UpdateCMD = new Tools.ExecuteCommand(UploadeCMDHandler, delegate (object e) { return true; });
+            UpdateCMD = new Tools.ExecuteCommand(UpdateCMDHandler, delegate (object e) { return true; });
             PreferencesCMD = new Tools.ExecuteCommand(PreferencesCMDHandler, delegate (object e) { return true; });
             UpdateVisibility = Visibility.Hidden;//Default visibility of update progress bar is hidden
             UpdateSoftware = new ProgramUpdate();
@@ -753,7 +753,7 @@ namespace Scroll_Msg_Editor.Main_View
                 AboutViewModal.ShowDialog();
             }
         }
-        private void UploadeCMDHandler(object obj)
+        private void UpdateCMDHandler(object obj)
         {
             UpdateSoftware.check_update_now();
         }

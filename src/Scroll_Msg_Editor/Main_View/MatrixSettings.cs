@@ -335,7 +335,7 @@ namespace Scroll_Msg_Editor.Main_View
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>Supported orientation option list.</summary>
-        public CustomEnum[] CustomEnums = new CustomEnum[]
+        public CustomEnum[] CustomOrientationEnums = new CustomEnum[]
         {
             new CustomEnum("Open Downward", 0x00),
             new CustomEnum("Open Upward", 0x01)
@@ -353,9 +353,9 @@ namespace Scroll_Msg_Editor.Main_View
         /// </summary>
         public MatrixSettings()
         {
-            Orientations = new ObservableCollection<CustomEnum>(CustomEnums);
+            Orientations = new ObservableCollection<CustomEnum>(CustomOrientationEnums);
             Protocols = new ObservableCollection<CustomEnum>(CustomProtocolEnums);
-            Orientation = CustomEnums[0x00];
+            Orientation = CustomOrientationEnums[0x00];
             Protocol = CustomProtocolEnums[0x00];
             // The setters raise 0 to the minimum of 10.
             DayBrightness = 0x00;
@@ -369,7 +369,7 @@ namespace Scroll_Msg_Editor.Main_View
         {
             // Orientations must exist before the loop, because offset 0 is resolved by searching
             // this list.
-            Orientations = new ObservableCollection<CustomEnum>(CustomEnums);
+            Orientations = new ObservableCollection<CustomEnum>(CustomOrientationEnums);
             Protocols = new ObservableCollection<CustomEnum>(CustomProtocolEnums);
             int cnt = 0;
             // Parsing is positional. Offsets 1–4 are skipped, and bytes past 0x1D are ignored. A

@@ -8,7 +8,7 @@ using System.Text;
 using System.Windows.Input;
 
 namespace Scroll_Msg_Editor.Message_Structures {
-    static class MessageFileExtenstions {
+    static class MessageFileExtensions {
         //yep, im so lazy that I created extenstions because I didnt want to write static strings
         public static MessageFile ToMessageFile(this byte[] data) { return MessageFileWriterReader.GetMessageFile1(data); }
 
