@@ -419,7 +419,7 @@ namespace Scroll_Msg_Editor.Main_View
             {
                 // Each product code has its own read path. The size given to ReadFile2 must equal
                 // the one given to EraseFile2 and WriteFile2 for the same code.
-                if (SelectedPort.Application.ProductCode.Value == 0x0D07)
+                if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_G4_APP)
                 {
                     // The log is cleared before each device operation so Status shows only the
                     // current operation.
@@ -427,19 +427,19 @@ namespace Scroll_Msg_Editor.Main_View
                     Status = "";
                     SelectedPort.ReadMessageFile();
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0D19)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_TSC_APP)
                 {
                     Lines.Clear();
                     Status = "";
                     SelectedPort.ReadFile2(16384);//16kB
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0DB3)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_GDU_APP)
                 {
                     Lines.Clear();
                     Status = "";
                     SelectedPort.ReadFile2(1064960);
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0D01 || SelectedPort.Application.ProductCode.Value == 0x0D33)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_APP || SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_FIX_APP)
                 {
                     MessageBox.Show("Messages cannot be read from the MCS-Matrix");
                 }
@@ -455,19 +455,19 @@ namespace Scroll_Msg_Editor.Main_View
             // untouched. Product codes not listed do nothing.
             if (IsDeviceSelected)
             {
-                if(SelectedPort.Application.ProductCode.Value == 0x0D07)
+                if(SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_G4_APP)
                 {
                     Lines.Clear();
                     Status = "";
                     SelectedPort.EraseMessageFile();
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0D19)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_TSC_APP)
                 {
                     Lines.Clear();
                     Status = "";
                     SelectedPort.EraseFile2(16384);
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0DB3)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_GDU_APP)
                 {
                     Lines.Clear();
                     Status = "";
@@ -479,25 +479,25 @@ namespace Scroll_Msg_Editor.Main_View
         {
             if (IsDeviceSelected)
             {
-                if (SelectedPort.Application.ProductCode.Value == 0x0D07)
+                if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_G4_APP)
                 {
                     Lines.Clear();
                     Status = "";
                     SelectedPort.WriteMessageFile(MessageFile);
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0D19)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_TSC_APP)
                 {
                     Lines.Clear();
                     Status = "";
                     SelectedPort.WriteFile2(MessageFile, 16384);
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0DB3)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_GDU_APP)
                 {
                     Lines.Clear();
                     Status = "";
                     SelectedPort.WriteFile2(MessageFile, 1064960);
                 }
-                else if (SelectedPort.Application.ProductCode.Value == 0x0D01 || SelectedPort.Application.ProductCode.Value == 0x0D33)
+                else if (SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_APP || SelectedPort.Application.ProductCode.Value == (int)sysinfo.prod.MCS_MATRIX_FIX_APP)
                 {
                     // These devices take a single message, not a whole file, so a message must be
                     // selected first.

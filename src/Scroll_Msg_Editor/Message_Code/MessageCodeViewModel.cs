@@ -214,9 +214,9 @@ namespace Scroll_Msg_Editor.Message_Code
             CodeText += "//******************* ENCODING *********************\n";
 
             CodeText += "\n\n//***** Header Packet *****\n";
-            // Header payload is 0x36, 0x01, then the total data length, little-endian; only its
-            // low 16 bits are kept.
-            byte[] packet = new byte[] { 0x36 , 0x01, (byte)data.Length, (byte)(data.Length >> 8) };
+            // Header payload is msg_hdrrx (0x36), 0x01, then the total data length, little-endian;
+            // only its low 16 bits are kept.
+            byte[] packet = new byte[] { (byte)Main_View.pkt.msg_hdrrx , 0x01, (byte)data.Length, (byte)(data.Length >> 8) };
             byte[] encodePacket = EncodeGALLATROPacket(packet, 0x00);
             CodeText += "0x" + encodePacket[0].ToString("X2") + ",\t";
             CodeText += "0x" + encodePacket[1].ToString("X2") + ",\t";
@@ -276,9 +276,9 @@ namespace Scroll_Msg_Editor.Message_Code
                 }
 
                 packet = new byte[temp + 2];
-                // Data payload is 0x37, the packet sequence number, then the chunk. E.g. 450 bytes
-                // go out as chunks of 200, 200 and 50, numbered 0, 1 and 2.
-                packet[0] = 0x37;
+                // Data payload is msg_datarx (0x37), the packet sequence number, then the chunk.
+                // E.g. 450 bytes go out as chunks of 200, 200 and 50, numbered 0, 1 and 2.
+                packet[0] = (byte)Main_View.pkt.msg_datarx;
                 // index2 is a byte, so the sequence number wraps after 256 packets (51,200 bytes).
                 packet[1] = index2;
                 Array.Copy(data, index, packet, 2, temp);
@@ -315,8 +315,8 @@ namespace Scroll_Msg_Editor.Message_Code
                 CodeText += "\t\t //Frame\n";
                 int i = 0;
                 bool dataPrint = false;
-                // The chunk starts at offset 10, after the 8-byte header, 0x37 and the sequence
-                // number.
+                // The chunk starts at offset 10, after the 8-byte header, msg_datarx and the
+                // sequence number.
                 for (int k = 10; k < encodePacket.Length-5; k++)
                 {
                     CodeText += "0x" + encodePacket[k].ToString("X2") + ",\t";
