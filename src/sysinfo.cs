@@ -1448,8 +1448,8 @@ public class sysinfo
         dr["END"] = End;
 
 
-        dr["HOSTCUST"] = (byte)HostCust;
-        dr["HOSTPROD"] = (byte)HostProd;
+        dr["HOSTCUST"] = HostCust;
+        dr["HOSTPROD"] = HostProd;
         // The default speed is 115200. In this catalogue only the WEX300-MTR bootloader passes
         // 38400.
         dr["BAUD"] = (uint)speed;

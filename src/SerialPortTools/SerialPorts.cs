@@ -66,7 +66,7 @@ namespace SerialPortTools
                         PacketSearcherThread.Start();
                     }
                     
-                    rxdata.Add((byte)newdata);
+                    rxdata.Add(newdata);
                     if (rxdata.Count > 1000)
                     {
                         DataReceived?.Invoke(this, new SerialDataEventArgs(rxdata.ToArray()));
@@ -394,7 +394,7 @@ namespace SerialPortTools
                         PacketSearcherThread.Start();
                     }
 
-                    rxdata.Add((byte)newdata);
+                    rxdata.Add(newdata);
                     // The raw event fires when a chunk reaches 1001 bytes. Each chunk is cleared
                     // after it is raised, and the remainder is flushed after the loop.
                     if (rxdata.Count > 1000)

@@ -62,8 +62,7 @@ namespace Scroll_Msg_Editor.About
 
         private void Client_DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e)
         {
-            System.ComponentModel.ProgressChangedEventArgs x = e;
-            ProgressChanged?.Invoke(sender, x);
+            ProgressChanged?.Invoke(sender, e);
         }
 
         private string GetTempDirectory()

@@ -112,7 +112,7 @@ namespace Scroll_Msg_Editor.GALLATRO_Devices
             rtn[23] = (byte)(crc);
             rtn[24] = (byte)(crc >> 8);
             Array.Copy(data, 0, rtn, 25, data.Length);
-            crc = 0; ;
+            crc = 0;
             for (int i = 0; i < data.Length; i++)
             {
                 crc = SerialPortTools.GALLATROSerialPort.crc_ccitt_update(crc, data[i]);

@@ -517,7 +517,6 @@ namespace Scroll_Msg_Editor.Main_View
             //local handle for more legible code
             var host = sender as BackgroundWorker;
 
-            MessageFile msgFile = new MessageFile();
             host.ReportProgress(0);
             //Open the actual port first...
             if (!Connect(host))
@@ -901,7 +900,6 @@ namespace Scroll_Msg_Editor.Main_View
             //local handle for more legible code
             var host = sender as BackgroundWorker;
 
-            MessageFile msgFile = new MessageFile();
             //Erase the device
             host.ReportProgress(0);
             //Open the port
@@ -954,7 +952,6 @@ namespace Scroll_Msg_Editor.Main_View
         {
             //local handle for more legible code
             var host = sender as BackgroundWorker;
-            MessageFile msgFile = new MessageFile();
             host.ReportProgress(0, "*I*Getting Settings...");
             //Open the actual port first...
             if (!Connect(host))
@@ -1033,7 +1030,6 @@ namespace Scroll_Msg_Editor.Main_View
             //local handle for more legible code
             var host = sender as BackgroundWorker;
 
-            MessageFile msgFile = new MessageFile();
             host.ReportProgress(0, "*I*Setting Settings...");
             //Open the actual port first...
             if (!Connect(host))

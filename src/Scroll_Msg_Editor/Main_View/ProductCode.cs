@@ -57,9 +57,7 @@ namespace Scroll_Msg_Editor.Main_View
             {
                 // Equality uses only the combined Value, not the two parts. For example, Client 2
                 // and Product 5 give (2 << 8) + 5 = 517.
-                int objectValue = this.Value;
-                ProductCode temp = (ProductCode)obj;
-                return objectValue == temp.Value;
+                return this.Value == ((ProductCode)obj).Value;
             }
             catch (Exception) { return false; }
         }
