@@ -178,19 +178,19 @@ public class eHex
 
             uint addr = 0;
             uint count = 0;
-            foreach(string see in lines)
+            foreach(string line in lines)
             {
                 bool datarow = false;
 
-                if (see.Length > 0) // Ignore blank lines
+                if (line.Length > 0) // Ignore blank lines
                 {
-                    if (see[0] != ';')
+                    if (line[0] != ';')
                     {
-                        if (see.Substring(0, 3) == "[O]")
+                        if (line.Substring(0, 3) == "[O]")
                             ;
-                        else if (see.Substring(0, 3) == "[E]")
+                        else if (line.Substring(0, 3) == "[E]")
                             datarow = true;
-                        else if (see.Substring(0, 3) == "[L]")
+                        else if (line.Substring(0, 3) == "[L]")
                             ; // This would be the flash size, which we'll ignore for now.
                         else
                             error = true;  // Unrecognized row.
@@ -205,7 +205,7 @@ public class eHex
                                 // only its line (addr / 16) is flagged, so an address that is not
                                 // 16-aligned still flags just one line while writing into the
                                 // next.
-                                addr = System.Convert.ToUInt32(see.Substring(4, 8), 16);// set this to the correct address of the data
+                                addr = System.Convert.ToUInt32(line.Substring(4, 8), 16);// set this to the correct address of the data
                             }
                             catch
                             {
@@ -225,7 +225,7 @@ public class eHex
                                     // Data bytes start at column 15 and take three characters each
                                     // (two hex digits and a separator), so byte i sits at 15 + 3i;
                                     // byte 15 ends at column 61.
-                                    byte works = System.Convert.ToByte(see.Substring(15 + (i * 3), 2), 16);
+                                    byte works = System.Convert.ToByte(line.Substring(15 + (i * 3), 2), 16);
                                     fl.data[addr + i] = works;
                                 }
                                 catch
@@ -242,11 +242,11 @@ public class eHex
                         if (count++ < 15)
                         {   // Only check if we appear not to have seen them.
                             // This allows for unusual file insertions and deletions.
-                            if ((see.Length > 5))
+                            if ((line.Length > 5))
                             {
                                 string wip;
 
-                                wip = see.Substring(1, see.Length - 1);
+                                wip = line.Substring(1, line.Length - 1);
                                 wip = wip.TrimStart(' ', '\t');
                                 if (wip.IndexOf(':') > -1) // Build info there
                                 {

@@ -130,14 +130,14 @@ namespace Scroll_Msg_Editor.GALLATRO_Devices
         {
             List<FirmwareData> _firmwares = new List<FirmwareData>();
 
-            string Path1 = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Files");
-            Path1 = Path.Combine(Path1, "Firmware");
-            if (Directory.Exists(Path1))
+            string FirmwareFolder = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Files");
+            FirmwareFolder = Path.Combine(FirmwareFolder, "Firmware");
+            if (Directory.Exists(FirmwareFolder))
             {
                 for (int i = 0; i < FirmwareSearch.Length; i++)
                 {
 
-                    string[] fs = Directory.GetFiles(Path1, FirmwareSearch[i], SearchOption.TopDirectoryOnly);
+                    string[] fs = Directory.GetFiles(FirmwareFolder, FirmwareSearch[i], SearchOption.TopDirectoryOnly);
                     eHex.SourceInfo _MaxVersion = null;
                     eHex.SourceInfo[] temp = new eHex.SourceInfo[fs.Length];
                     for (int j = 0; j < fs.Length; j++)
@@ -154,7 +154,7 @@ namespace Scroll_Msg_Editor.GALLATRO_Devices
                     {
                         // The chosen file is reopened by its Description, which must equal its
                         // file name without the extension.
-                        string p = Path.Combine(Path1, _MaxVersion.Description + ".eHex");
+                        string p = Path.Combine(FirmwareFolder, _MaxVersion.Description + ".eHex");
                         eHex.SourceInfo SrcInfo;
                         FirmwareData Temp = new FirmwareData();
                         Temp.Data = setup_flash(p, out SrcInfo);
@@ -186,8 +186,8 @@ namespace Scroll_Msg_Editor.GALLATRO_Devices
         {
             try
             {
-                FirmwareData A = FirmwareUpgrades.Single(x => x.Firmware.ProductCode == device);
-                return Version >= A.Firmware.Version;
+                FirmwareData Latest = FirmwareUpgrades.Single(x => x.Firmware.ProductCode == device);
+                return Version >= Latest.Firmware.Version;
             }
             catch (Exception)
             {
@@ -203,8 +203,8 @@ namespace Scroll_Msg_Editor.GALLATRO_Devices
         {
             try
             {
-                FirmwareData A = FirmwareUpgrades.Single(x => x.Firmware.ProductCode == device);
-                return A.Data;
+                FirmwareData Latest = FirmwareUpgrades.Single(x => x.Firmware.ProductCode == device);
+                return Latest.Data;
             }
             catch (Exception)
             {
