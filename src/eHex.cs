@@ -225,8 +225,7 @@ public class eHex
                                     // Data bytes start at column 15 and take three characters each
                                     // (two hex digits and a separator), so byte i sits at 15 + 3i;
                                     // byte 15 ends at column 61.
-                                    byte works = System.Convert.ToByte(line.Substring(15 + (i * 3), 2), 16);
-                                    fl.data[addr + i] = works;
+                                    fl.data[addr + i] = System.Convert.ToByte(line.Substring(15 + (i * 3), 2), 16);
                                 }
                                 catch
                                 {
